@@ -91,7 +91,8 @@ public static class Player
         if (sprites.Count > 0)
         {
             char[][] map = Enumerable.Range(0, 17).Select(i => new string('.', 29).ToCharArray()).ToArray();
-            foreach (SpriteRenderer sprite in sprites)
+            // Bullets are drawn first, so that they never hide a ship.
+            foreach (SpriteRenderer sprite in sprites.OrderBy(s => s.GetComponent<BulletControl>() == null))
             {
                 int x = (int)System.Math.Round(sprite.transform.position.x) + 14, y = 8 - (int)System.Math.Round(sprite.transform.position.y);
                 string name = sprite.sprite.name;
