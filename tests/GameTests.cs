@@ -75,11 +75,12 @@ public class GameTests
         Player.Command("fire 25");
         Assert.Equal(2, At("Laser").Count);
         double lastY = 0;
-        while (bullet != null)
+        for (int i = 0; i < 100 && bullet != null; i++)
         {
             lastY = bullet.transform.position.y;
             SceneManager.Frame();
         }
+        Assert.True(bullet == null);
         Assert.InRange(lastY, 8.5, 9);
     }
 
@@ -117,7 +118,7 @@ public class GameTests
         Load("World 1");
         GameObject enemy = All<EnemyControl>()[0].gameObject;
         List<(double x, double y)> track = new List<(double x, double y)>();
-        while (enemy != null)
+        for (int i = 0; i < 5000 && enemy != null; i++)
         {
             track.Add(Position(enemy));
             Player.Command("left");
