@@ -10,8 +10,6 @@ using UnityEngine.UI;
 
 public static class Player
 {
-    public const string commands = "click LABEL, [left] [right] [fire] [N], wait N";
-
     static void Main()
     {
         SceneManager.LoadScene(0);
@@ -56,7 +54,7 @@ public static class Player
         }
         if (words.Length == 0)
         {
-            System.Console.WriteLine("Unknown command \"" + line + "\"; the commands are: " + commands);
+            System.Console.WriteLine("Unknown command \"" + line + "\"; the commands are: click LABEL, [left] [right] [fire] [N], wait N");
             return;
         }
         Input.horizontal = horizontal;
