@@ -56,8 +56,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds the player and the enemy grid for one world. The grid is one list per row, and an id
-    /// of zero or any unknown id leaves a gap in that row.
+    /// Builds the player and the enemy grid for one world. The grid is one list per row that holds
+    /// an enemy, and an id of zero or any unknown id leaves a gap in that row.
     /// </summary>
     void PrintStage(int _id)
     {
@@ -84,10 +84,10 @@ public class GameManager : MonoBehaviour
             List<GameObject> enemyRow = new List<GameObject>();
             for(int j = 0; j < currentWorld.enemies[i].Count; j++)
             {
-                GameObject enemy = new GameObject("Enemy");
                 EnemyProperties enemyProperties = EnemyManager.GetEnemyByID(currentWorld.enemies[i][j]);
                 if (enemyProperties != null)
                 {
+                    GameObject enemy = new GameObject("Enemy");
                     enemy.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(enemyProperties.spriteName);
                     // Columns step one unit right from initPos and rows step one unit down. For
                     // example, initPos (-10, 4) puts row 1, column 2 at (-8, 3).
@@ -101,7 +101,8 @@ public class GameManager : MonoBehaviour
                     enemyRow.Add(enemy);
                 }
             }
-            savedEnemies.Add(enemyRow);
+            if (enemyRow.Count > 0)
+                savedEnemies.Add(enemyRow);
         }
     }
 
@@ -132,7 +133,8 @@ public class GameManager : MonoBehaviour
 
         
 
-        // The player is set to null after a win, so this block runs only once per stage.
+        // The player is set to null after a win or a loss, so this block runs only once per stage,
+        // and never after a loss.
         if (savedEnemies.Count <= 0 && player != null)
         {
             int currentStars = 0;
@@ -370,6 +372,7 @@ public class GameManager : MonoBehaviour
     void DeadPlayer()
     {
         Destroy(player);
+        player = null;
         ClearStage();
         gameOver.SetActive(true);
     }
@@ -382,7 +385,7 @@ public class GameManager : MonoBehaviour
 
     public void ReloadLevel(int _id)
     {
-        currentWorld.id = _id;
+        currentStage = _id;
         SceneManager.LoadScene(1);
     }
 

@@ -163,6 +163,8 @@ public class GameTests
         WorldProperties world = WorldsManager.worlds[0];
         try
         {
+            // A row of gaps alone never holds up the win.
+            world.enemies.Add(new List<int> { 0 });
             foreach ((int star3, int star2, int star1, int stars) in new[] { (30, 60, 90, 3), (0, 60, 90, 2), (0, 0, 90, 1), (0, 0, 0, 0) })
             {
                 world.star3 = star3;
@@ -174,6 +176,7 @@ public class GameTests
         }
         finally
         {
+            world.enemies.RemoveAt(2);
             world.star3 = 30;
             world.star2 = 60;
             world.star1 = 90;
