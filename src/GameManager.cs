@@ -127,7 +127,7 @@ public class GameManager : MonoBehaviour
         {
             // Once the player is gone the timer is blanked and the escape menu is moved off
             // screen.
-            timeText.GetComponent<UnityEngine.UI.Text>().text = " ";
+            timeText.text = " ";
             escapeMenu.transform.position = new Vector3(-400, -400, -400);
         }
 
@@ -168,8 +168,7 @@ public class GameManager : MonoBehaviour
             
             if(saveData)
             {
-                int[] datas = { currentStars, (int)totalTime };
-                PlayerPrefsX.SetIntArray("World_" + currentStage.ToString(), datas);
+                PlayerPrefsX.SetIntArray("World_" + currentStage.ToString(), new int[] { currentStars, (int)totalTime });
             }
 
             player = null;
