@@ -52,15 +52,13 @@ public class EnemyManager : MonoBehaviour
     /// </summary>
     public static EnemyProperties CloneEnemy(EnemyProperties _enemy)
     {
-        EnemyProperties ret = new EnemyProperties
+        return new EnemyProperties
         {
             id = _enemy.id,
             lifes = _enemy.lifes,
             spriteName = _enemy.spriteName,
             spriteColor = _enemy.spriteColor
         };
-
-        return ret;
     }
 
     /// <summary>

@@ -59,7 +59,7 @@ public class WorldsManager : MonoBehaviour
     /// </summary>
     public static WorldProperties CloneWorld(WorldProperties _world)
     {
-        WorldProperties ret = new WorldProperties
+        return new WorldProperties
         {
             id = _world.id,
             name = _world.name,
@@ -69,8 +69,6 @@ public class WorldsManager : MonoBehaviour
             star3 = _world.star3,
             enemies = _world.enemies.ConvertAll(row => new List<int>(row))
         };
-
-        return ret;
     }
 
     /// <summary>
